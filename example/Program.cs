@@ -33,11 +33,14 @@ namespace SlopperMode.Example
         public Host() { Plugin = Game.AddComponent<SlopperModePlugin>(); }
 
         // One frame: time moves on, then Update and OnGUI; keys and a click given for it last this frame only.
+        // As in the engine, a click gets an OnGUI call of its own before the one that draws the frame.
         public void Frame()
         {
             Time.unscaledTime += 1f / 30f;
-            Game.SendMessage("Update"); GUI.drawn.Clear(); Game.SendMessage("OnGUI");
-            Input.pressed.Clear(); GUI.click = null;
+            Game.SendMessage("Update");
+            if (GUI.click != null) Game.SendMessage("OnGUI");
+            GUI.click = null; GUI.drawn.Clear(); Game.SendMessage("OnGUI");
+            Input.pressed.Clear();
         }
         public void Wait(float seconds) { for (int i = (int)Math.Round(seconds * 30f); i > 0; i--) Frame(); }
         public void Key(KeyCode key) { Input.pressed.Add(key); Frame(); }

@@ -20,10 +20,11 @@ namespace SlopperMode.Tests
 
         protected static List<string> Texts() => GUI.drawn.Where(d => d.text != null).Select(d => d.text).ToList();
         protected static Drawn Find(string text) => GUI.drawn.First(d => d.text == text);
+        protected static string Header() => Texts().First(t => t.StartsWith("AI "));
         // A number from the header "AI n/20    ACTIVE n    SPAWNED n".
         protected static int Stat(string name)
         {
-            string[] words = Texts().First(t => t.StartsWith("AI ")).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] words = Header().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             return int.Parse(words[Array.IndexOf(words, name) + 1]);
         }
         protected static void Set<T>(Host host, string section, string key, T value) => host.Plugin.Config.Bind(section, key, value, "").Value = value;
