@@ -2,11 +2,11 @@
 // scene NAME, wait SECONDS (frames at 30 per second), key KEY, click X Y, show. At the end of input the plugin is unloaded.
 using System;
 using System.Globalization;
-using SlopperMode;
+using SlopperMode.Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-var host = new SlopperMode.Example.Host();
+var host = new Host();
 for (string line; (line = Console.ReadLine()) != null;)
 {
     string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);

@@ -34,6 +34,7 @@ namespace SlopperMode.Tests
             Time.unscaledTime = 0f;
             var slow = new Host(); Set(slow, "50-20 Chaos", "Aggression", 1); slow.Wait(17f);
             Assert.InRange(Stat("SPAWNED"), 4, 6);
+            Assert.True(Stat("ACTIVE") < Stat("SPAWNED"), "the effect spawned at 2 s outlived its 13 s at most");
         }
 
         [Fact]
